@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Configuration;
+using System.Xml;
+using System.Xml.Serialization;
+using System.IO;
+
+namespace SchemaGen
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            // SourcePath and SourceFile are read before anything else; a missing key gives null,
+            // and Path.Combine then throws outside the try block below.
+            string path = ConfigurationManager.AppSettings["SourcePath"];
+            string fname = ConfigurationManager.AppSettings["SourceFile"];
+            string source_file = Path.Combine(path, fname);
+            DataReader reader = new XmlDataReader();
+
+            // AppConfig must be initialized before the master-table filter below reads
+            // AppConfig.masterTables.
+            AppConfig.Initialize();
+
+            try
+            {
+                var container = TableInfoContainer.Instance;
+                // Items must be assigned before Initialize, which walks them row by row; a missing
+                // source file yields an empty list and so no tables.
+                container.Items = reader.Read(source_file);
+                // The container is a process-wide singleton, so calling Initialize twice would
+                // append every table a second time.
+                container.Initialize();
+
+                // Tables
+                foreach (var info in container.GetTableInfos())
+                {
+                    var helper = new TableHelper(info);
+                    Console.WriteLine(helper.TableName);
+                }
+
+                // MasterTable
+                List<TableInfo> table_infos = new List<TableInfo>();
+                foreach (var info in container.GetTableInfos())
+                {
+                    var helper = new TableHelper(info);
+                    string table_name = helper.TableName;
+                    // Only tables whose name, after the "tp_" strip, is a key in masterTables get
+                    // C# data classes.
+                    if(AppConfig.masterTables.ContainsKey(table_name))
+                    {
+                        table_infos.Add(info);
+                    }
+                }
+
+                var generator = new MasterDataTypeCSharpGenerator(table_infos);
+                generator.Generate();
+            }
+            catch (System.Exception e)
+            {
+                // Any failure while reading or generating is printed, and the tool still exits
+                // normally.
+                Console.WriteLine(e.ToString());
+            }
+        }
+    }
+
+    class XmlDataReader : DataReader
+    {
+        public override List<List<string>> Read(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return new List<List<string>>();
+            }
+
+            XmlSerializer serializer = new XmlSerializer(typeof(List<List<string>>));
+            XmlReaderSettings settings = new XmlReaderSettings();
+            // DTD processing is prohibited and no resolver is set, so the file cannot pull in
+            // external entities.
+            settings.DtdProcessing = DtdProcessing.Prohibit;
+            settings.XmlResolver = null;
+            using (StreamReader sr = new StreamReader(path, Encoding.Default))
+            using (XmlReader xr = XmlReader.Create(sr, settings))
+            {
+                // A root that is not a List<List<string>> makes the as-cast return null instead of
+                // throwing.
+                return serializer.Deserialize(xr) as List<List<string>>;
+            }
+        }
+    }
+}
