@@ -40,6 +40,10 @@ namespace SchemaGen
             Indent();
 
             Line_Load();
+            Line_Insert();
+            Line_Update();
+            Line_Select();
+            Line_Delete();
 
             NewLine();
 

@@ -38,7 +38,13 @@ namespace SchemaGen
                 {
                     var helper = new TableHelper(info);
                     Console.WriteLine(helper.TableName);
+                    new HdrTableInfoGenerator(info).Generate();
+                    new CppTableInfoGenerator(info).Generate();
                 }
+
+                new HdrDomainInfoGenerator(container.GetDomainInfos()).Generate();
+                new QueryTableHeaderGenerator(container.GetTableInfos()).Generate();
+                new QueryTableSourceGenerator(container.GetTableInfos()).Generate();
 
                 // MasterTable
                 List<TableInfo> table_infos = new List<TableInfo>();
@@ -56,6 +62,9 @@ namespace SchemaGen
 
                 var generator = new MasterDataTypeCSharpGenerator(table_infos);
                 generator.Generate();
+                new MasterTableCSharpGenerator(table_infos).Generate();
+                new MasterTableHeaderGenerator(table_infos).Generate();
+                new MasterTableSourceGenerator(table_infos).Generate();
             }
             catch (System.Exception e)
             {
