@@ -116,15 +116,9 @@ namespace SchemaGen
             Line("binder<");
 
             Indent();
-            // datetime columns are left out of the binder, but the fetch loop below still numbers
-            // every column. With a datetime column in the table, the vN indexes and the binder
-            // slots no longer line up.
             var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
-                if (DataType(i) == "datetime")
-                    continue;
-
                 var t = "";
 
                 if (line_flag)
@@ -273,7 +267,7 @@ namespace SchemaGen
 
         /// <summary>
         /// Emits a select by primary key. The out binder includes every column, datetime included,
-        /// while the in binder skips only datetime columns.
+        /// while the in binder holds only the key columns that are not datetime.
         /// </summary>
         private void Line_Select()
         {
@@ -324,7 +318,7 @@ namespace SchemaGen
             var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
-                if (DataType(i) == "datetime") continue;
+                if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
 
                 var t = "";
 

@@ -84,7 +84,7 @@ namespace SchemaGen
             Line("}");
         }
         /// <summary>
-        /// Unlike the per-table loader, this binds every column including datetime, so the vN
+        /// Like the per-table loader, this binds every column including datetime, so the vN
         /// numbering matches the select list.
         /// </summary>
         private void Load_Function(TableHelper h)

@@ -136,15 +136,14 @@ namespace SchemaGen
             Line("end_stmt();");
 
             NewLine(1);
-            // The update targets the class name, not the tp_ table name used by the insert.
-            Line("std::string sql = SQL(update {0} set {1}", h.ClassName, h.ColumnNameList(" = ?", TableHelper.ListType.WithoutKey, true));
+            Line("std::string sql = SQL(update tp_{0} set {1}", h.TableName, h.ColumnNameList(" = ?", TableHelper.ListType.WithoutKey, true));
             Line("    where {0}", h.ColumnNameList(" = ?", TableHelper.ListType.Key, true));
             Line(");");
 
             NewLine(1);
             // The update binder lists non-key domains before key domains, matching set-then-where
             // placeholder order.
-            Line("binder<{0},{1}> in", h.DomainNameList(TableHelper.ListType.WithoutKey), h.DomainNameList(TableHelper.ListType.Key));
+            Line("binder<{0},{1}> in;", h.DomainNameList(TableHelper.ListType.WithoutKey), h.DomainNameList(TableHelper.ListType.Key));
 
             NewLine(1);
             Line("begin_stmt(sql);");
@@ -152,7 +151,7 @@ namespace SchemaGen
             Line("stmt_bind(in);");
             Line("stmt_exec();");
             UnIndent(1);
-            Line("end_stmt()");
+            Line("end_stmt();");
 
             UnIndent(1);
             Line("}");

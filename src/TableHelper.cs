@@ -78,8 +78,8 @@ namespace SchemaGen
         }
 
         /// <summary>
-        /// Unlike ClassTableName, this keeps only the last non-prefix part: "item_shop" gives
-        /// "Shop".
+        /// Like ClassTableName without "Table", but the rest of each part keeps its case:
+        /// "item_shop" gives "ItemShop".
         /// </summary>
         public string ClassName
         {
@@ -90,7 +90,7 @@ namespace SchemaGen
                 foreach (var s in elements)
                 {
                     if (s == TablePrefix) continue;
-                    className = UpperFirstChar(s);
+                    className += UpperFirstChar(s);
                 }
                 return className;
             }
@@ -98,7 +98,7 @@ namespace SchemaGen
 
         public String UpperFirstChar(String input)
         {
-            // A null or empty part returns null, which the string assignment in ClassName accepts.
+            // A null or empty part returns null, which the concatenation in ClassName accepts.
             if (string.IsNullOrEmpty(input))
             {
                 return null;
@@ -109,7 +109,7 @@ namespace SchemaGen
 
 
         /// <summary>
-        /// Same mapping as DataType except that tinyint yields "uint&gt;".
+        /// Same mapping as DataType.
         /// </summary>
         public string SecureDataType(ColumnInfo info)
         {
@@ -119,7 +119,7 @@ namespace SchemaGen
             }
             else if (info.DataType.ToLower() == "tinyint")
             {
-                return "uint>";
+                return "uint";
             }
             else if (info.DataType.ToLower() == "varchar")
             {
@@ -205,8 +205,8 @@ namespace SchemaGen
         }
 
         /// <summary>
-        /// Unlike DataType, each type carries "public "; a lengthless char returns "char" without
-        /// it.
+        /// Unlike DataType, each type carries "public "; a lengthless char gives "public
+        /// char".
         /// </summary>
         public string CSharpDataType(ColumnInfo info)
         {
@@ -242,7 +242,7 @@ namespace SchemaGen
             {
                 if (info.DataTypeLength == 0)
                 {
-                    return "char";
+                    return "public char";
                 }
                 else
                 {
