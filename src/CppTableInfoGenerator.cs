@@ -162,7 +162,12 @@ namespace SchemaGen
                 Line("item.{0} = out.v{1};", ColumnName(i), ++V);
             }
 
-            Line("m_map_{0}[] = item;", ClassName());
+            // A single key indexes the map directly; several keys are wrapped in std::make_tuple.
+            var keys = string.Join(",", tableInfo.KeyGetColumnInfos().Select(c => "item." + c.ColumnName));
+            if (tableInfo.KeyGetColumnInfos().Count() == 1)
+                Line("m_map_{0}[{1}] = item;", ClassName(), keys);
+            else
+                Line("m_map_{0}[std::make_tuple({1})] = item;", ClassName(), keys);
 
             UnIndent();
             Line("}");
@@ -198,17 +203,18 @@ namespace SchemaGen
             Line("std::string sql = SQL(delete from {0}", TableName());
             Indent();
             LineS("where ");
+            var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
 
-                // Only i == 0 takes the Append branch that closes the "where " line. If the first
-                // key column is not column 0, the where line is left open and every key is written
-                // with "and".
-                if (i == 0)
+                // The first key column that passes the filter closes the "where " line; the rest
+                // are written with "and".
+                if (line_flag)
                 {
                     Append(string.Format("{0} = ?", ColumnName(i)));
                     NewLine();
+                    line_flag = false;
                 }
                 else
                     Line(string.Format("and {0} = ?", ColumnName(i)));
@@ -221,7 +227,7 @@ namespace SchemaGen
             Line("binder<");
 
             Indent();
-            var line_flag = true;
+            line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
@@ -294,14 +300,16 @@ namespace SchemaGen
             Line(string.Format("from {0}", TableName()));
 
             LineS("where ");
+            var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
 
-                if (i == 0)
+                if (line_flag)
                 {
                     Append(string.Format("{0} = ?", ColumnName(i)));
                     NewLine();
+                    line_flag = false;
                 }
                 else
                     Line(string.Format("and {0} = ?", ColumnName(i)));
@@ -315,7 +323,7 @@ namespace SchemaGen
             Line("binder<");
 
             Indent();
-            var line_flag = true;
+            line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
@@ -414,30 +422,34 @@ namespace SchemaGen
             Line(string.Format("std::string sql = SQL(update {0} set", TableName()));
 
             Indent();
+            var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
-                if (DataType(i) == "datetime")
+                if (IsPrimaryKey(i) || DataType(i) == "datetime")
                     continue;
 
-                // The leading "  " depends on column 0 not being datetime; otherwise the first set
-                // item begins with ", ".
-                if (i == 0)
+                // Key columns stand only in the where clause, so the set list holds the non-key
+                // columns in the binder's order, the first one led by "  ".
+                if (line_flag)
                 {
                     Line("  {0} = ?", ColumnName(i));
+                    line_flag = false;
                 }
                 else
                     Line(", {0} = ?", ColumnName(i));
             }
 
             LineS("where ");
+            line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) == false || (DataType(i) == "datetime")) continue;
 
-                if (i == 0)
+                if (line_flag)
                 {
                     Append(string.Format("{0} = ?", ColumnName(i)));
                     NewLine();
+                    line_flag = false;
                 }
                 else
                     Line(string.Format("and {0} = ?", ColumnName(i)));
@@ -452,7 +464,7 @@ namespace SchemaGen
             Indent();
 
             // key가 아닌것부터
-            var line_flag = true;
+            line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (IsPrimaryKey(i) || (DataType(i) == "datetime")) continue;
@@ -549,6 +561,7 @@ namespace SchemaGen
             Line("binder<");
 
             Indent();
+            var line_flag = true;
             for (int i = 0; i < ColumnCount(); ++i)
             {
                 if (DataType(i) == "datetime")
@@ -556,10 +569,11 @@ namespace SchemaGen
 
                 var t = "";
 
-                // The prefix depends on i rather than a flag, so a skipped datetime at column 0
-                // leaves the first binder entry starting with ", ".
-                if (i == 0)
+                if (line_flag)
+                {
                     t += "  ";
+                    line_flag = false;
+                }
                 else
                     t += ", ";
 

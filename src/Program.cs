@@ -68,9 +68,9 @@ namespace SchemaGen
             }
             catch (System.Exception e)
             {
-                // Any failure while reading or generating is printed, and the tool still exits
-                // normally.
+                // Any failure while reading or generating is printed, and the tool exits with 1.
                 Console.WriteLine(e.ToString());
+                Environment.ExitCode = 1;
             }
         }
     }
@@ -90,8 +90,10 @@ namespace SchemaGen
             // external entities.
             settings.DtdProcessing = DtdProcessing.Prohibit;
             settings.XmlResolver = null;
-            using (StreamReader sr = new StreamReader(path, Encoding.Default))
-            using (XmlReader xr = XmlReader.Create(sr, settings))
+            // The reader takes the raw bytes, so the byte order mark or the XML declaration decides
+            // the encoding.
+            using (FileStream fs = File.OpenRead(path))
+            using (XmlReader xr = XmlReader.Create(fs, settings))
             {
                 // A root that is not a List<List<string>> makes the as-cast return null instead of
                 // throwing.

@@ -19,6 +19,9 @@ namespace SchemaGen
         {
             Line("#pragma once");
             NewLine(1);
+            // The declarations sit in namespace db, where QueryTable.cpp defines them.
+            Line("namespace db {");
+            Indent(1);
             foreach (var info in tableInfos)
             {
                 var helper = new TableHelper(info);
@@ -30,6 +33,8 @@ namespace SchemaGen
                      , helper.KeyParams, helper.ClassName);
 
             }
+            UnIndent(1);
+            Line("}");
         }
     }
 }

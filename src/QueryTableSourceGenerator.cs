@@ -57,9 +57,9 @@ namespace SchemaGen
             Indent(1);
             Line("{0}", h.ColumnNameList("", TableHelper.ListType.WithoutKey, true));
             Line("from tp_{0}", h.TableName);
-            // Key columns are joined with ", " rather than "and", so a table with two keys yields
-            // "a = ?, b = ?".
-            Line("where {0}", h.ColumnNameList(" = ?", TableHelper.ListType.Key, true));
+            // Key columns are joined with " and ", so a table with two keys yields
+            // "a = ? and b = ?".
+            Line("where {0}", h.ColumnNameList(" = ?", TableHelper.ListType.Key, true, " and "));
             UnIndent(1);
             Line(");");
 
@@ -126,6 +126,10 @@ namespace SchemaGen
             // The insert binder covers every column, matching the placeholder count of the values
             // list.
             Line("binder<{0}> in;", h.DomainNameList(TableHelper.ListType.All));
+            for (int i = 0; i < h.ColumnCount; i++)
+            {
+                Line("in.v{0} = input.{1};", i + 1, h.ColumnName(i));
+            }
 
             NewLine(1);
             Line("begin_stmt(sql);");
@@ -136,19 +140,29 @@ namespace SchemaGen
             Line("end_stmt();");
 
             NewLine(1);
-            Line("std::string sql = SQL(update tp_{0} set {1}", h.TableName, h.ColumnNameList(" = ?", TableHelper.ListType.WithoutKey, true));
-            Line("    where {0}", h.ColumnNameList(" = ?", TableHelper.ListType.Key, true));
+            // The update reuses sql and binds into its own upd_in, since both statements share one
+            // scope.
+            Line("sql = SQL(update tp_{0} set {1}", h.TableName, h.ColumnNameList(" = ?", TableHelper.ListType.WithoutKey, true));
+            Line("    where {0}", h.ColumnNameList(" = ?", TableHelper.ListType.Key, true, " and "));
             Line(");");
 
             NewLine(1);
             // The update binder lists non-key domains before key domains, matching set-then-where
-            // placeholder order.
-            Line("binder<{0},{1}> in;", h.DomainNameList(TableHelper.ListType.WithoutKey), h.DomainNameList(TableHelper.ListType.Key));
+            // placeholder order; the set values come from input and the where values from the keys.
+            Line("binder<{0},{1}> upd_in;", h.DomainNameList(TableHelper.ListType.WithoutKey), h.DomainNameList(TableHelper.ListType.Key));
+            for (int i = 0; i < h.ColumnNoKeyCount; i++)
+            {
+                Line("upd_in.v{0} = input.{1};", i + 1, h.ColumnNoKeyName(i));
+            }
+            for (int i = 0; i < h.KeyColumnCount; i++)
+            {
+                Line("upd_in.v{0} = {1};", h.ColumnNoKeyCount + i + 1, h.KeyColumnName(i));
+            }
 
             NewLine(1);
             Line("begin_stmt(sql);");
             Indent(1);
-            Line("stmt_bind(in);");
+            Line("stmt_bind(upd_in);");
             Line("stmt_exec();");
             UnIndent(1);
             Line("end_stmt();");

@@ -279,9 +279,9 @@ namespace SchemaGen
                         ret += ", ";
                     }
 
-                    // Exact lowercase comparison, so a column typed "DateTime" gets "?" instead of
+                    // Case-insensitive, like the type mappings above, so "DateTime" also gets
                     // getdate().
-                    if (info.DataType == "datetime")
+                    if (info.DataType.ToLower() == "datetime")
                     {
                         ret += "getdate()";
                     }
@@ -378,9 +378,9 @@ namespace SchemaGen
 
         /// <summary>
         /// append follows each name; with use_name false only append is emitted per column, giving
-        /// a list of placeholders.
+        /// a list of placeholders. Items are joined with separator.
         /// </summary>
-        public string ColumnNameList(string append, ListType type, bool use_name)
+        public string ColumnNameList(string append, ListType type, bool use_name, string separator = ", ")
         {
             string ret = "";
             bool first = true;
@@ -401,7 +401,7 @@ namespace SchemaGen
                 }
                 else
                 {
-                    ret += ", ";
+                    ret += separator;
                 }
                 var name = info.ColumnName;
                 if (use_name == false)

@@ -26,8 +26,8 @@ namespace SchemaGen.Tests
             Column("item_id", "ItemId", "integer", key: "1"),
             Column("price", "Price", "integer"),
             new List<string> { "tp_user_item", "유저 아이템" },
-            Column("user_id", "UserId", "bigint", key: "1"),
             Column("reg_date", "Datetime", "datetime"),
+            Column("user_id", "UserId", "bigint", key: "1"),
             Column("item_id", "ItemId", "bigint", "8"),
             Column("memo", "Memo", "nvarchar", key: "true"),
         };
@@ -56,6 +56,12 @@ namespace SchemaGen.Tests
         }
 
         [Fact]
+        public void SchemaThatCannotBeReadFailsTheRun()
+        {
+            Run(new List<List<string>> { new List<string> { "tp_log", "로그" }, Column("text", "Text", "nvarchar", "max") }, out _, fails: true);
+        }
+
+        [Fact]
         public void EachTableGetsItsHeaderAndSourceWithoutThePrefix()
         {
             Run(Schema, out string dir, prefix: "shop");
@@ -72,11 +78,19 @@ namespace SchemaGen.Tests
                 }
             }
 
-            // A datetime column after the key: load reads every column into its out binder, and
-            // sel binds only the key as input.
+            // Load stores each row by its key.
+            Assert.Contains("m_map_Goods[std::make_tuple(item.shop_id,item.item_id)] = item;", File.ReadAllText(Path.Combine(dir, "GoodsTable.cpp")));
+
+            // A datetime column before the key: load reads every column into its out binder and
+            // stores by the key, sel binds only the key as input, the where clauses start with the
+            // key, upd sets only the non-key columns, and ins binds the non-datetime columns.
             string user = File.ReadAllText(Path.Combine(dir, "UserItemTable.cpp"));
-            Assert.Matches(@"binder<\s+domain_UserId\s+, domain_Datetime\s+, domain_ItemId\s+, domain_Memo\s+> out;\s+begin_stmt", user);
+            Assert.Matches(@"binder<\s+domain_Datetime\s+, domain_UserId\s+, domain_ItemId\s+, domain_Memo\s+> out;\s+begin_stmt", user);
+            Assert.Contains("m_map_UserItem[item.user_id] = item;", user);
             Assert.Matches(@"binder<\s+domain_UserId\s+> in;\s+in.v1 = user_id;\s+binder<", user);
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(user, @"where user_id = \?\s+\);").Count);
+            Assert.Matches(@"update user_item set\s+item_id = \?\s+, memo = \?\s+where", user);
+            Assert.Matches(@"binder<\s+domain_UserId\s+, domain_ItemId\s+, domain_Memo\s+> in;\s+in.v1 = input.user_id;\s+in.v2 = input.item_id;\s+in.v3 = input.memo;\s+SQL_Insert", user);
         }
 
         [Fact]
@@ -85,7 +99,7 @@ namespace SchemaGen.Tests
             Run(Schema, out string dir);
 
             string[] defines = File.ReadAllLines(Path.Combine(dir, "Domain.h")).Where(l => l.StartsWith("#define")).ToArray();
-            Assert.Equal(new[] { "ItemId", "Name", "Grade", "Kind", "ShopId", "Price", "UserId", "Datetime", "Memo" }, defines.Select(l => l.Split(' ')[1]));
+            Assert.Equal(new[] { "ItemId", "Name", "Grade", "Kind", "ShopId", "Price", "Datetime", "UserId", "Memo" }, defines.Select(l => l.Split(' ')[1]));
             Assert.EndsWith(" teca::db::Domain<int,0>", defines[0]);
             Assert.EndsWith(" teca::db::Domain<wchar_t,0>", defines.Last());
         }
@@ -132,10 +146,10 @@ namespace SchemaGen.Tests
         {
             Run(Schema, out string dir);
 
-            Assert.Equal(new[] { "#pragma once", "bool ins_Item(int item_id,const Item& input);",
+            Assert.Equal(new[] { "#pragma once", "namespace db {", "bool ins_Item(int item_id,const Item& input);",
                 "bool ins_ShopGoods(int shop_id, int item_id,const ShopGoods& input);",
-                "bool ins_UserItem(ulong user_id,const UserItem& input);" },
-                File.ReadAllLines(Path.Combine(dir, "QueryTable.h")).Where(l => l.Trim() != ""));
+                "bool ins_UserItem(ulong user_id,const UserItem& input);", "}" },
+                File.ReadAllLines(Path.Combine(dir, "QueryTable.h")).Select(l => l.Trim()).Where(l => l != ""));
         }
 
         [Fact]
@@ -144,9 +158,12 @@ namespace SchemaGen.Tests
             Run(Schema, out string dir);
 
             string source = File.ReadAllText(Path.Combine(dir, "QueryTable.cpp"));
-            Assert.Matches(@"select\s+price\s+from tp_shop_goods\s+where shop_id = \?, item_id = \?\s+\);\s+binder<domain_ShopId, domain_ItemId> in;", source);
+            Assert.Matches(@"select\s+price\s+from tp_shop_goods\s+where shop_id = \? and item_id = \?\s+\);\s+binder<domain_ShopId, domain_ItemId> in;", source);
+            // ins_ binds the row, then updates it by the key parameters through its own sql and binder.
+            Assert.Matches(@"binder<domain_ShopId, domain_ItemId, domain_Price> in;\s+in.v1 = input.shop_id;\s+in.v2 = input.item_id;\s+in.v3 = input.price;", source);
+            Assert.Matches(@"end_stmt\(\);\s+sql = SQL\(update tp_shop_goods set price = \?\s+where shop_id = \? and item_id = \?", source);
             Assert.Contains("SQL(update tp_item set name = ?, grade = ?, kind = ?", source);
-            Assert.Contains("binder<domain_Name, domain_Grade, domain_Kind,domain_ItemId> in;", source);
+            Assert.Matches(@"binder<domain_Name, domain_Grade, domain_Kind,domain_ItemId> upd_in;\s+upd_in.v1 = input.name;[^}]+upd_in.v4 = item_id;\s+begin_stmt\(sql\);\s+stmt_bind\(upd_in\);", source);
             Assert.DoesNotMatch(@"end_stmt\(\)\s", source);
         }
 
@@ -158,7 +175,7 @@ namespace SchemaGen.Tests
             return new List<string> { name, name + " comment", "NOT NULL", domain, type, length, key, "" };
         }
 
-        static string Run(List<List<string>> rows, out string dir, string prefix = "")
+        static string Run(List<List<string>> rows, out string dir, string prefix = "", bool fails = false)
         {
             dir = Directory.CreateTempSubdirectory("schemagen").FullName;
             foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "S*"))
@@ -185,8 +202,8 @@ namespace SchemaGen.Tests
             var process = Process.Start(new ProcessStartInfo("dotnet", "SchemaGen.dll") { WorkingDirectory = dir, RedirectStandardOutput = true });
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            Assert.Equal(0, process.ExitCode);
-            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(fails ? 1 : 0, process.ExitCode);
+            Assert.Equal(fails, output.Contains("Exception"));
             return output;
         }
     }
