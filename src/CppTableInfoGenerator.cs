@@ -163,8 +163,8 @@ namespace SchemaGen
             }
 
             // A single key indexes the map directly; several keys are wrapped in std::make_tuple.
-            var keys = string.Join(",", tableInfo.KeyGetColumnInfos().Select(c => "item." + c.ColumnName));
-            if (tableInfo.KeyGetColumnInfos().Count() == 1)
+            var keys = string.Join(",", tableInfo.GetKeyColumnInfos().Select(c => "item." + c.ColumnName));
+            if (tableInfo.GetKeyColumnInfos().Count() == 1)
                 Line("m_map_{0}[{1}] = item;", ClassName(), keys);
             else
                 Line("m_map_{0}[std::make_tuple({1})] = item;", ClassName(), keys);

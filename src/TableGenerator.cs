@@ -222,7 +222,7 @@ namespace SchemaGen
         {
             string ret = "";
             bool first = true;
-            foreach (var info in tableInfo.KeyGetColumnInfos())
+            foreach (var info in tableInfo.GetKeyColumnInfos())
             {
                 string data_type = GetDataType(info);
 

@@ -31,7 +31,7 @@ namespace SchemaGen
             return columnInfos;
         }
 
-        internal IEnumerable<ColumnInfo> KeyGetColumnInfos()
+        internal IEnumerable<ColumnInfo> GetKeyColumnInfos()
         {
             return keyColumnInfos;
         }
