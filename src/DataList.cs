@@ -52,13 +52,13 @@ namespace SchemaGen
         /// </summary>
         protected bool GetBool(List<string> lines, int index)
         {
-            string tmpK = Get(lines, index);
-            if (tmpK == "")
+            string value = Get(lines, index);
+            if (value == "")
             {
                 return false;
             }
 
-            if(tmpK == "1")
+            if(value == "1")
             {
                 return true;
             }

@@ -41,7 +41,7 @@ namespace SchemaGen
         public void LineS(string line) { for (int i = 0; i < _indent; i++) { _out.Write("\t"); } _out.Write(line); }
         public void Line(string line) { for (int i = 0; i < _indent; i++) { _out.Write("\t"); } _out.WriteLine(line); }
         public void Line(string format, params object[] args) { for (int i = 0; i < _indent; i++) { _out.Write("\t"); } _out.WriteLine(string.Format(format, args)); }
-        public string Qute(string line) { return ("\"") + line + ("\""); }
+        public string Quote(string line) { return ("\"") + line + ("\""); }
         public void LineQ(string line) { for (int i = 0; i < _indent; i++) { _out.Write("\t"); } _out.WriteLine("\"" + line + "\""); }
 
         public abstract void Generate();
