@@ -60,8 +60,7 @@ namespace SchemaGen
                     }
                 }
 
-                var generator = new MasterDataTypeCSharpGenerator(table_infos);
-                generator.Generate();
+                new MasterDataTypeCSharpGenerator(table_infos).Generate();
                 new MasterTableCSharpGenerator(table_infos).Generate();
                 new MasterTableHeaderGenerator(table_infos).Generate();
                 new MasterTableSourceGenerator(table_infos).Generate();

@@ -107,8 +107,6 @@ namespace SchemaGen
             bool first = true;
             foreach (var info in tableInfo.GetColumnInfos())
             {
-                var data_type = GetDataType(info);
-
                 if (first == true)
                 {
                     first = false;
@@ -179,8 +177,6 @@ namespace SchemaGen
                     continue;
                 }
 
-                var data_type = GetDataType(info);
-
                 if (first == true)
                 {
                     first = false;
@@ -200,8 +196,6 @@ namespace SchemaGen
             bool first = true;
             foreach (var info in tableInfo.GetColumnInfos())
             {
-                var data_type = GetDataType(info);
-
                 if (first == true)
                 {
                     first = false;

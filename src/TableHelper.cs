@@ -268,8 +268,6 @@ namespace SchemaGen
                 bool first = true;
                 foreach (var info in tableInfo.GetColumnInfos())
                 {
-                    var data_type = DataType(info);
-
                     if (first == true)
                     {
                         first = false;
@@ -360,8 +358,6 @@ namespace SchemaGen
                     continue;
                     
                 }
-
-                var data_type = DataType(info);
 
                 if (first == true)
                 {
