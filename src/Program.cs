@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Configuration;
 using System.Xml;
 using System.Xml.Serialization;
